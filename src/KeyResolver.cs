@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -148,6 +149,18 @@ internal static partial class KeyResolver
       return destinationArray;
     }
   }
+
+  [Flags]
+  internal enum CheckFlags
+  {
+    RuntimeHandleCaller = 1,
+    NoCaller = 2,
+    ForeignCaller = 4,
+    OwnCaller = 8,
+  }
+
+  // The string table holds no strings here: a key it does not hold fails plainly.
+  internal static string ar(int key) => KeyResolver.stringTable.Get(key) ?? throw new KeyNotFoundException("No string for key " + key.ToString());
 
   [DefaultMember("Item")]
   internal sealed class IntStringTable

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Tasks;
-using Microsoft.Phone.UserData;
 using GestureEventArgs = System.Windows.Input.GestureEventArgs;
 
 namespace QuickMenu
@@ -151,6 +150,7 @@ namespace QuickMenu
 					string name = String.Empty, uri = String.Empty;
 					application.GetPropertiesForUI(out name, out uri);
 					item.appName = name;
+					item.appUri = uri;
 						// An app is pinned when a "QuickMenu_" plus its name key exists in
 						// application settings; the stored value is never read.
 						if (IsolatedStorageSettings.ApplicationSettings.Contains("QuickMenu_" + name))
@@ -190,6 +190,7 @@ namespace QuickMenu
 				// thread.
 				lstBoxCustomApps.Dispatcher.BeginInvoke(delegate()
 				{
+					lstBoxCustomApps.Items.Clear();
 					foreach (appInfo item in results)
 					{
 						lstBoxCustomApps.Items.Add(item);
@@ -395,11 +396,11 @@ namespace QuickMenu
 					lstBoxCustomApps.SelectedIndex = -1;
 					return;
 				}
-				// Outside edit mode a tap launches the app by the name used as its URI and exits;
-				// inside edit mode it toggles the pin instead.
+				// Outside edit mode a tap launches the app by its URI and exits; inside edit mode it
+				// toggles the pin instead.
 				if (!IsEditingAppList())
 				{
-					interoperate.Instance.LaunchSessionByUri(item.appName);
+					interoperate.Instance.LaunchSessionByUri(item.appUri);
 					ExitApplication();
 					return;
 				}
@@ -411,8 +412,6 @@ namespace QuickMenu
 				{
 					IsolatedStorageSettings.ApplicationSettings.Add("QuickMenu_" + item.appName, "");
 				}
-				// AddApps appends to the existing items without clearing them, so the list grows
-				// after each pin change.
 				AddApps();
 
 			}
@@ -477,6 +476,7 @@ namespace QuickMenu
 			public bool selectedState;
 			public string imgSource = string.Empty;
 			public string appName = string.Empty;
+			public string appUri = string.Empty;
 
 			public override string ToString()
 			{
