@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Threading;
-using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using Xunit;
