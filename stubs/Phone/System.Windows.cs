@@ -192,9 +192,10 @@ namespace System.Windows.Media
 
 	public class SolidColorBrush : Brush
 	{
-		public SolidColorBrush(Color color) => Color = color;
-
-		public Color Color { get; }
+		// Nothing is drawn, so nothing reads the color.
+		public SolidColorBrush(Color color)
+		{
+		}
 	}
 }
 
