@@ -447,14 +447,14 @@ namespace QuickMenu
 
 		private void toggleDataConnection_Click(object sender, RoutedEventArgs e)
 		{
-			// A failed data-connection change is swallowed, so the switch can show a state the
-			// device did not take.
+			// A failed data-connection change puts the switch back to the device's state.
 			try
 			{
 				interoperate.Instance.SetDataEnabled((toggleDataConnection.IsChecked ?? false) ? 1 : 0);
 			}
 			catch (Exception err)
 			{
+				RefreshToggles();
 			}
 			SetLocale();
 		}
@@ -467,6 +467,7 @@ namespace QuickMenu
 			}
 			catch (Exception err)
 			{
+				RefreshToggles();
 			}
 			SetLocale();
 		}
