@@ -25,7 +25,7 @@ namespace QuickMenu
 		{
 
 			InitializeComponent();
-			backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(Thread_sig_done);
+			backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(backgroundWorker_DoWork);
 			togglePhone.ManipulationStarted += NoHitTest_ManipulationStarted;
 			toggleBT.ManipulationStarted += NoHitTest_ManipulationStarted;
 			toggleWifi.ManipulationStarted += NoHitTest_ManipulationStarted;
@@ -38,7 +38,7 @@ namespace QuickMenu
 			SetLocale();
 			// The pivot starts unlocked and scrolled, with the menu hidden until the Loaded
 			// animations fade it in.
-			LockPivot(true, true);
+			SetPivotEnabled(true, true);
 			quickMenu.Opacity = 0;
 			// The app list is built off the UI thread because reading the schema and icons may be
 			// slow.
@@ -89,11 +89,11 @@ namespace QuickMenu
 		void RefreshToggles()
 		{
 			// Each state is reported as an int, and any value above zero is treated as on.
-			int phone = 0, WiFi = 0, bluetooth = 0, batSavings = 0, dataConn = 0;
-			interoperate.Instance.GetRadioStates(out WiFi, out phone, out bluetooth);
+			int phone = 0, wifi = 0, bluetooth = 0, batSavings = 0, dataConn = 0;
+			interoperate.Instance.GetRadioStates(out wifi, out phone, out bluetooth);
 			togglePhone.IsChecked = (phone > 0);
 			toggleBT.IsChecked = (bluetooth > 0);
-			toggleWifi.IsChecked = (WiFi > 0);
+			toggleWifi.IsChecked = (wifi > 0);
 			interoperate.Instance.GetBatterySavingsMode(out batSavings);
 			interoperate.Instance.GetDataEnabled(out dataConn);
 			toggleDataConnection.IsChecked = (dataConn > 0);
@@ -102,12 +102,12 @@ namespace QuickMenu
 		}
 
 		/// <summary>
-		/// aggregate true opens the pivot and enables all five toggles, false closes and disables
+		/// enabled true opens the pivot and enables all five toggles, false closes and disables
 		/// them; scroll additionally plays the matching scroll animation.
 		/// </summary>
-		void LockPivot(bool aggregate, bool scroll)
+		void SetPivotEnabled(bool enabled, bool scroll)
 		{
-			if (aggregate)
+			if (enabled)
 				animatePivotOpen.Begin();
 			else
 				animatePivotClose.Begin();
@@ -117,10 +117,10 @@ namespace QuickMenu
 			= togglePhone.IsEnabled
  = toggleDataConnection.IsEnabled
  = toggleBatterySavings.IsEnabled
-			= aggregate;
+			= enabled;
 			if (scroll)
 			{
-				if (aggregate)
+				if (enabled)
 				{
 					animatePivotScrollLeft.Begin();
 				}
@@ -141,7 +141,7 @@ namespace QuickMenu
 
 				List<appInfo> result = new List<appInfo>();
 
-				bool doesClockExist = false;
+				bool anyAppPinned = false;
 
 				foreach (DatabaseSchema.Application application in apps)
 				{
@@ -156,13 +156,13 @@ namespace QuickMenu
 						if (IsolatedStorageSettings.ApplicationSettings.Contains("QuickMenu_" + name))
 						{
 							item.selectedState = true;
-							doesClockExist = true;
+							anyAppPinned = true;
 						}
 					result.Add(item);
 				}
 				// The edit entry is appended only when at least one app is pinned; its null
 				// appName is how listBox1_Tap recognises it.
-				if (doesClockExist == true) {
+				if (anyAppPinned == true) {
 					appInfo item = new appInfo();
 					item.selectedState = false;
 					item.imgSource = "Edit";
@@ -219,30 +219,30 @@ namespace QuickMenu
 			_quickMenuPivot.IsHitTestVisible = false;
 		}
 
-		void ClearRadioState(object obj)
+		void ApplyRadioRequest(object obj)
 		{
 			RadioRequest request = obj as RadioRequest;
 			interoperate.Instance.SetRadioState(request.Radio, request.Value, 0);
-			Dispatcher.BeginInvoke(() => LockPivot(true, true));
+			Dispatcher.BeginInvoke(() => SetPivotEnabled(true, true));
 		}
 
 		/// <summary>
-		/// Despite the name, only the passed radio is set; the pivot and toggles are locked until
-		/// the worker thread finishes and ClearRadioState unlocks them.
+		/// Sets the passed radio on a worker thread; the pivot and toggles are locked until the
+		/// worker thread finishes and ApplyRadioRequest unlocks them.
 		/// </summary>
-		private void ClearAllRadiosState(interoperate.radios excludeRadio, int bt_val)
+		private void SetRadioState(interoperate.radios radio, int value)
 		{
 			try
 			{
 				Monitor.Enter(lockObject);
-				LockPivot(false, true);
+				SetPivotEnabled(false, true);
 				// SetRadioState runs off the UI thread so the page keeps animating; the unlock is
 				// marshalled back through the Dispatcher.
-				Thread headerThread = new Thread(ClearRadioState);
+				Thread radioThread = new Thread(ApplyRadioRequest);
 				RadioRequest request = new RadioRequest();
-				request.Radio = excludeRadio;
-				request.Value = bt_val;
-				headerThread.Start(request);
+				request.Radio = radio;
+				request.Value = value;
+				radioThread.Start(request);
 			}
 			finally
 			{
@@ -252,7 +252,7 @@ namespace QuickMenu
 
 		private void togglePhone_Click(object sender, RoutedEventArgs e)
 		{
-			ClearAllRadiosState(interoperate.radios.Phone, (togglePhone.IsChecked ?? false) ? 1 : 0);
+			SetRadioState(interoperate.radios.Phone, (togglePhone.IsChecked ?? false) ? 1 : 0);
 			// SetLocale is called again to refresh the On/Off captions after the switch changed.
 			SetLocale();
 		}
@@ -260,37 +260,37 @@ namespace QuickMenu
 		private void toggleBT_Click(object sender, RoutedEventArgs e)
 		{
 			// Bluetooth on is sent as 3, while phone and Wi-Fi use 1.
-			ClearAllRadiosState(interoperate.radios.Bluetooth, (toggleBT.IsChecked ?? false) ? 3 : 0);
+			SetRadioState(interoperate.radios.Bluetooth, (toggleBT.IsChecked ?? false) ? 3 : 0);
 			SetLocale();
 		}
 
 		private void toggleWifi_Click(object sender, RoutedEventArgs e)
 		{
-			ClearAllRadiosState(interoperate.radios.WiFi, (toggleWifi.IsChecked ?? false) ? 1 : 0);
+			SetRadioState(interoperate.radios.WiFi, (toggleWifi.IsChecked ?? false) ? 1 : 0);
 			SetLocale();
 		}
 
 		private void toggleBT_DoubleTap(object sender, GestureEventArgs e)
 		{
-			ConnectionSettingsTask isotask = new ConnectionSettingsTask();
-			isotask.ConnectionSettingsType = ConnectionSettingsType.Bluetooth;
-			isotask.Show();
+			ConnectionSettingsTask settingsTask = new ConnectionSettingsTask();
+			settingsTask.ConnectionSettingsType = ConnectionSettingsType.Bluetooth;
+			settingsTask.Show();
 			ExitApplication();
 		}
 
 		private void togglePhone_DoubleTap(object sender, GestureEventArgs e)
 		{
-			ConnectionSettingsTask isotask = new ConnectionSettingsTask();
-			isotask.ConnectionSettingsType = ConnectionSettingsType.Cellular;
-			isotask.Show();
+			ConnectionSettingsTask settingsTask = new ConnectionSettingsTask();
+			settingsTask.ConnectionSettingsType = ConnectionSettingsType.Cellular;
+			settingsTask.Show();
 			ExitApplication();
 		}
 
 		private void toggleWifi_DoubleTap(object sender, GestureEventArgs e)
 		{
-			ConnectionSettingsTask isotask = new ConnectionSettingsTask();
-			isotask.ConnectionSettingsType = ConnectionSettingsType.WiFi;
-			isotask.Show();
+			ConnectionSettingsTask settingsTask = new ConnectionSettingsTask();
+			settingsTask.ConnectionSettingsType = ConnectionSettingsType.WiFi;
+			settingsTask.Show();
 			ExitApplication();
 		}
 
@@ -319,11 +319,11 @@ namespace QuickMenu
 
 		private void SearchEvent()
 		{
-			LockPivot(false, false);
+			SetPivotEnabled(false, false);
 			animateFadeIn.Begin();
 
-			System.Threading.Thread headerThread = new System.Threading.Thread(LaunchSearch);
-			headerThread.Start();
+			System.Threading.Thread searchThread = new System.Threading.Thread(LaunchSearch);
+			searchThread.Start();
 		}
 
 
@@ -340,7 +340,7 @@ namespace QuickMenu
 
 		// Run the asynchronous event
 
-		void Thread_sig_done(object sender, System.ComponentModel.DoWorkEventArgs e)
+		void backgroundWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 		{
 			AddApps();
 		}
