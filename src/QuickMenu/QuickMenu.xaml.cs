@@ -25,7 +25,7 @@ namespace QuickMenu
 		{
 
 			InitializeComponent();
-			backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(backgroundWorker_DoWork);
+			backgroundWorker.DoWork += backgroundWorker_DoWork;
 			togglePhone.ManipulationStarted += NoHitTest_ManipulationStarted;
 			toggleBT.ManipulationStarted += NoHitTest_ManipulationStarted;
 			toggleWifi.ManipulationStarted += NoHitTest_ManipulationStarted;
@@ -162,7 +162,7 @@ namespace QuickMenu
 				}
 				// The edit entry is appended only when at least one app is pinned; its null
 				// appName is how listBox1_Tap recognises it.
-				if (anyAppPinned == true) {
+				if (anyAppPinned) {
 					appInfo item = new appInfo();
 					item.selectedState = false;
 					item.imgSource = "Edit";
@@ -174,7 +174,7 @@ namespace QuickMenu
 				result.Sort(new appInfo_Comparer());
 				return result;
 			}
-			catch (Exception err)
+			catch (Exception)
 			{
 				// Any failure while reading the schema yields null, and AddApps then adds nothing.
 				return null;
@@ -313,7 +313,7 @@ namespace QuickMenu
 			interoperate.Instance.LaunchSessionByUri("/UniFTU_SearchBox;component/Settings.xaml");
 			// The sleep gives the search session time to start before the app is torn down on this
 			// worker thread.
-			System.Threading.Thread.Sleep(2000);
+			Thread.Sleep(2000);
 			ExitApplication();
 		}
 
@@ -322,7 +322,7 @@ namespace QuickMenu
 			SetPivotEnabled(false, false);
 			animateFadeIn.Begin();
 
-			System.Threading.Thread searchThread = new System.Threading.Thread(LaunchSearch);
+			Thread searchThread = new Thread(LaunchSearch);
 			searchThread.Start();
 		}
 
@@ -452,7 +452,7 @@ namespace QuickMenu
 			{
 				interoperate.Instance.SetDataEnabled((toggleDataConnection.IsChecked ?? false) ? 1 : 0);
 			}
-			catch (Exception err)
+			catch (Exception)
 			{
 				RefreshToggles();
 			}
@@ -465,7 +465,7 @@ namespace QuickMenu
 			{
 				interoperate.Instance.SetBatterySavingsMode((toggleBatterySavings.IsChecked ?? false) ? 1 : 0);
 			}
-			catch (Exception err)
+			catch (Exception)
 			{
 				RefreshToggles();
 			}
