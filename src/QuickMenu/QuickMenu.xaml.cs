@@ -16,7 +16,6 @@ namespace QuickMenu
 	public sealed partial class QuickMenu : PhoneApplicationPage
 	{
 		object lockObject = new object();
-		object lockObject1 = new object();
 		System.ComponentModel.BackgroundWorker backgroundWorker = new System.ComponentModel.BackgroundWorker();
 		private bool _editingAppList;
 
@@ -72,7 +71,7 @@ namespace QuickMenu
 		void SetLocale()
 		{
 			tBlckSearch.Opacity = 0;
-			/// Setting locales
+			// Setting locales
 			TextBlock tBlockForLocale = new TextBlock();
 			tBlockForLocale.Text = Localization.Title;
 			tBlockForLocale.FontSize = 40;
@@ -488,7 +487,7 @@ namespace QuickMenu
 		public sealed class appInfo_Comparer : IComparer<appInfo>
 		{
 			/// <summary>
-			/// Returns -1 when only x is pinned, 1 when only y is, otherwise the ordinal-culture
+			/// Returns -1 when only x is pinned, 1 when only y is, otherwise the culture-aware
 			/// comparison of imgSource; a null imgSource on x would throw.
 			/// </summary>
 			public int Compare(appInfo x, appInfo y)
