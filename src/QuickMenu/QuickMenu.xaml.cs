@@ -235,8 +235,8 @@ namespace QuickMenu
 			{
 				Monitor.Enter(lockObject);
 				SetPivotEnabled(false, true);
-				// SetRadioState runs off the UI thread so the page keeps animating; the unlock is
-				// marshalled back through the Dispatcher.
+				// The device's SetRadioState runs off the UI thread so the page keeps animating; the
+				// unlock is marshalled back through the Dispatcher.
 				Thread radioThread = new Thread(ApplyRadioRequest);
 				RadioRequest request = new RadioRequest();
 				request.Radio = radio;
